@@ -43,6 +43,7 @@ namespace Photocartoon
             // The image is drawn onto itself with the attributes, so each pass replaces the pixels
             // in place.
             g.DrawImage(bmp32, new Rectangle(0, 0, bmp32.Width, bmp32.Height), 0, 0, bmp32.Width, bmp32.Height, GraphicsUnit.Pixel, imgAtt);
+            imgAtt.ClearGamma(ColorAdjustType.Bitmap);
 
             //saturation
             if (Saturation != 10)
@@ -113,16 +114,16 @@ namespace Photocartoon
                 imgAtt.SetColorMatrix(new ColorMatrix(hueMatrixElements), ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
                 g.DrawImage(bmp32, new Rectangle(0, 0, bmp32.Width, bmp32.Height), 0, 0, bmp32.Width, bmp32.Height, GraphicsUnit.Pixel, imgAtt);
             }
-            // Rotation values other than 90, 180 and 270 leave the image unrotated.
-            switch (Rotation)
-            {
-                case 90: bmp32.RotateFlip(RotateFlipType.Rotate90FlipNone); break;
-                case 180: bmp32.RotateFlip(RotateFlipType.Rotate180FlipNone); break; 
-                case 270: bmp32.RotateFlip(RotateFlipType.Rotate270FlipNone); break; 
-            }
             // Going through an HBITMAP produces a fresh Bitmap, so bmp32 can be disposed before
             // returning.
             Bitmap bmp24 = Image.FromHbitmap(bmp32.GetHbitmap()) as Bitmap;
+            // Rotation values other than 90, 180 and 270 leave the image unrotated.
+            switch (Rotation)
+            {
+                case 90: bmp24.RotateFlip(RotateFlipType.Rotate90FlipNone); break;
+                case 180: bmp24.RotateFlip(RotateFlipType.Rotate180FlipNone); break; 
+                case 270: bmp24.RotateFlip(RotateFlipType.Rotate270FlipNone); break; 
+            }
             bmp32.Dispose();
             g.Dispose();
             return bmp24;
