@@ -15,8 +15,7 @@ namespace Photocartoon
             String Command = args.Length > 0 ? args[0] : "";
             if (Command == "equalize" && args.Length == 9)
             {
-                Image Result = ImageEqualizer.Apply(args[1], int.Parse(args[3]), int.Parse(args[4]), int.Parse(args[5]), int.Parse(args[6]), int.Parse(args[7]), int.Parse(args[8]));
-                Result.Save(args[2]);
+                ImageEqualizer.Apply(args[1], int.Parse(args[3]), int.Parse(args[4]), int.Parse(args[5]), int.Parse(args[6]), int.Parse(args[7]), int.Parse(args[8])).Save(args[2]);
             }
             else if (Command == "resize" && args.Length == 3)
             {
