@@ -48,9 +48,9 @@ namespace Photocartoon
             //saturation
             if (Saturation != 10)
             {
-                // Saturation 10 maps to sat 0 (grey); Saturation 12 gives 1, the identity matrix,
-                // and Saturation 20 gives 5.
-                float sat = 5 * (Saturation - 10) / 10f;
+                // Saturation 0 maps to sat 0 (grey); Saturation 10 would give 1, the identity matrix,
+                // and Saturation 20 gives 2.
+                float sat = Saturation / 10f;
                 // These are luminance weights for R, G and B, and the three sum to 1, so greys
                 // stay grey at any sat.
                 float a = (1 - sat) * 0.3086f;
@@ -71,9 +71,9 @@ namespace Photocartoon
             //hue
             if (Hue != 10)
             {
-                // Hue 10 is skipped above; other values map to a fraction of 20, so Hue 5 gives
-                // 0.25, which falls in the first third.
-                float hue = Hue / 20f;
+                // Hue 10 is skipped above; other values map to a fraction of a turn from it, so Hue 15
+                // gives 0.25, which falls in the first third, and Hue 0 and 20 give half a turn.
+                float hue = (Hue + 10) % 20 / 20f;
                 float[][] hueMatrixElements = new float[5][];
                 // Each third of the range blends two channel permutations with cos and sin over a
                 // quarter turn. Example: hue 0.25 gives angle 3π/8.

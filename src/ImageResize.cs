@@ -18,9 +18,10 @@ namespace Photocartoon
                 Graphics g = Graphics.FromImage(newBmp);
                 g.DrawImage(bmp, new Rectangle(0, 0, MaxWidth, newH), new Rectangle(0, 0, bmp.Width, bmp.Height), GraphicsUnit.Pixel);
                 // The source must be disposed before saving, because it still holds a lock on
-                // FileName.
+                // FileName; its format is kept for the new file.
+                System.Drawing.Imaging.ImageFormat Format = bmp.RawFormat;
                 bmp.Dispose(); bmp = null;
-                newBmp.Save(FileName);
+                newBmp.Save(FileName, Format);
                 g.Dispose(); newBmp.Dispose();
                 GC.Collect();
             }

@@ -15,7 +15,7 @@ namespace Photocartoon
             Graphics g = Graphics.FromImage(newImg);
             // Black fills the clone first, so any area the scaled image does not cover stays
             // black.
-            g.FillRectangle(new SolidBrush(Color.Black), 0, 0, img.Width, img.Height);
+            g.FillRectangle(Brushes.Black, 0, 0, img.Width, img.Height);
             // A negative offset centres the enlarged image, cropping equally on all sides.
             g.DrawImage(img, new Rectangle((img.Width - NewW) / 2, (img.Height - NewH) / 2, NewW, NewH ),
              new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);

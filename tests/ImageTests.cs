@@ -60,13 +60,21 @@ namespace Photocartoon.Tests
         }
 
         [Fact]
-        public void EqualizeAppliesGammaOnceWhateverTheSaturation()
+        public void EqualizeAppliesGammaOnceAndSaturationFromTen()
         {
-            String FileName = SavePicture();
-            using (Bitmap Plain = (Bitmap)ImageEqualizer.Apply(FileName, 10, 10, 10, 15, 10, 0))
-            using (Bitmap Saturated = (Bitmap)ImageEqualizer.Apply(FileName, 10, 10, 12, 15, 10, 0))
+            // Gamma 15 alone gives (132,3,3); Saturation 9 takes a tenth of its colour away.
+            using (Bitmap Result = (Bitmap)ImageEqualizer.Apply(SavePicture(), 10, 10, 9, 15, 10, 0))
             {
-                Assert.Equal(Plain.GetPixel(20, 50), Saturated.GetPixel(20, 50));
+                AssertNear(Color.FromArgb(123, 6, 6), Result.GetPixel(20, 50));
+            }
+        }
+
+        [Fact]
+        public void EqualizeTurnsHueALittleFromTen()
+        {
+            using (Bitmap Result = (Bitmap)ImageEqualizer.Apply(SavePicture(), 10, 10, 10, 10, 11, 0))
+            {
+                AssertNear(Color.FromArgb(206, 60, 96), Result.GetPixel(20, 50));
             }
         }
 
