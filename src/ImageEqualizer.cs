@@ -20,11 +20,11 @@ namespace Photocartoon
             bmp32 = new Bitmap(Tmp);
             // Slider value 10 is neutral: Brightness 10 gives br 1 and delta 0, and Brightness 15
             // adds 0.5 to every channel.
-            float br = 1 * Brightness / 10f;
-            float co = 1 * Contrast / 10f;
+            float br = Brightness / 10f;
+            float co = Contrast / 10f;
             // The exponential makes Gamma 10 neutral (1.0); each step scales gamma by e^0.2, so
             // Gamma 15 gives about 2.72.
-            float gr = 1 * (float)Math.Exp(0.2 * (Gamma - 10));
+            float gr = (float)Math.Exp(0.2 * (Gamma - 10));
             float delta = br - 1f; 
             // Contrast scales R, G and B; the last row adds the brightness offset after scaling.
             float[][] colorMatrixElements = { 
@@ -116,7 +116,7 @@ namespace Photocartoon
             }
             // Going through an HBITMAP produces a fresh Bitmap, so bmp32 can be disposed before
             // returning.
-            Bitmap bmp24 = Image.FromHbitmap(bmp32.GetHbitmap()) as Bitmap;
+            Bitmap bmp24 = Image.FromHbitmap(bmp32.GetHbitmap());
             // Rotation values other than 90, 180 and 270 leave the image unrotated.
             switch (Rotation)
             {

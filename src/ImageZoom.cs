@@ -9,8 +9,8 @@ namespace Photocartoon
         {
             // Zoom 1 keeps the size, and each further step adds half the original. Example: Zoom 3
             // doubles the width.
-            int NewW = (int)Math.Round((double)(img.Width*(1f+(Zoom-1)/2f)));
-            int NewH = (int)Math.Round((double)(img.Height * (1f+(Zoom-1)/2f)));
+            int NewW = (int)Math.Round(img.Width*(1f+(Zoom-1)/2f));
+            int NewH = (int)Math.Round(img.Height * (1f+(Zoom-1)/2f));
             Image newImg = (Image)(img.Clone());
             Graphics g = Graphics.FromImage(newImg);
             // Black fills the clone first, so any area the scaled image does not cover stays
