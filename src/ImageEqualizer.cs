@@ -12,12 +12,12 @@ namespace Photocartoon
             // The temp name uses the current UTC file time, so two calls in the same tick would
             // write to the same file.
             String Tmp = String.Format("{0}tmp\\{1}.jpg", Program.DataFolder, DateTime.Now.ToFileTimeUtc());
-            Bitmap bmp32 = new Bitmap(FileName);
-            bmp32.Save(Tmp, System.Drawing.Imaging.ImageFormat.Jpeg);
-            bmp32.Dispose();
+            Bitmap bmp = new Bitmap(FileName);
+            bmp.Save(Tmp, System.Drawing.Imaging.ImageFormat.Jpeg);
+            bmp.Dispose();
             // Reloading from the saved JPEG yields a bitmap that is not tied to the source file,
             // so Graphics.FromImage can draw on it.
-            bmp32 = new Bitmap(Tmp);
+            bmp = new Bitmap(Tmp);
             // Slider value 10 is neutral: Brightness 10 gives br 1 and delta 0, and Brightness 15
             // adds 0.5 to every channel.
             float br = Brightness / 10f;
@@ -39,10 +39,10 @@ namespace Photocartoon
             imgAtt.SetColorMatrix(new ColorMatrix(colorMatrixElements),
                 ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
             imgAtt.SetGamma(gr, ColorAdjustType.Bitmap);
-            Graphics g = Graphics.FromImage(bmp32);
+            Graphics g = Graphics.FromImage(bmp);
             // The image is drawn onto itself with the attributes, so each pass replaces the pixels
             // in place.
-            g.DrawImage(bmp32, new Rectangle(0, 0, bmp32.Width, bmp32.Height), 0, 0, bmp32.Width, bmp32.Height, GraphicsUnit.Pixel, imgAtt);
+            g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, imgAtt);
             imgAtt.ClearGamma(ColorAdjustType.Bitmap);
 
             //saturation
@@ -66,7 +66,7 @@ namespace Photocartoon
                 // applied a second time.
                 imgAtt.ClearColorMatrix();
                 imgAtt.SetColorMatrix(new ColorMatrix(satMatrixElements), ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-                g.DrawImage(bmp32, new Rectangle(0, 0, bmp32.Width, bmp32.Height), 0, 0, bmp32.Width, bmp32.Height, GraphicsUnit.Pixel, imgAtt);
+                g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, imgAtt);
             }
             //hue
             if (Hue != 10)
@@ -112,21 +112,21 @@ namespace Photocartoon
                 }
                 imgAtt.ClearColorMatrix();
                 imgAtt.SetColorMatrix(new ColorMatrix(hueMatrixElements), ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-                g.DrawImage(bmp32, new Rectangle(0, 0, bmp32.Width, bmp32.Height), 0, 0, bmp32.Width, bmp32.Height, GraphicsUnit.Pixel, imgAtt);
+                g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, imgAtt);
             }
-            // Going through an HBITMAP produces a fresh Bitmap, so bmp32 can be disposed before
+            // Going through an HBITMAP produces a fresh Bitmap, so bmp can be disposed before
             // returning.
-            Bitmap bmp24 = Image.FromHbitmap(bmp32.GetHbitmap());
+            Bitmap newBmp = Image.FromHbitmap(bmp.GetHbitmap());
             // Rotation values other than 90, 180 and 270 leave the image unrotated.
             switch (Rotation)
             {
-                case 90: bmp24.RotateFlip(RotateFlipType.Rotate90FlipNone); break;
-                case 180: bmp24.RotateFlip(RotateFlipType.Rotate180FlipNone); break; 
-                case 270: bmp24.RotateFlip(RotateFlipType.Rotate270FlipNone); break; 
+                case 90: newBmp.RotateFlip(RotateFlipType.Rotate90FlipNone); break;
+                case 180: newBmp.RotateFlip(RotateFlipType.Rotate180FlipNone); break; 
+                case 270: newBmp.RotateFlip(RotateFlipType.Rotate270FlipNone); break; 
             }
-            bmp32.Dispose();
+            bmp.Dispose();
             g.Dispose();
-            return bmp24;
+            return newBmp;
         }
     }
 }
