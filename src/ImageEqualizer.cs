@@ -80,33 +80,33 @@ namespace Photocartoon
                 if (hue <= 0.33333334f)
                 {
                     double angle = hue / 0.33333334f * (Math.PI / 2);
-                    float a2 = (float)Math.Cos(angle);
-                    float b2 = (float)Math.Sin(angle);
-                    hueMatrixElements[0] = new float[] { a2, 0.0f, b2, 0.0f, 0.0f };
-                    hueMatrixElements[1] = new float[] { b2, a2, 0.0f, 0.0f, 0.0f };
-                    hueMatrixElements[2] = new float[] { 0.0f, b2, a2, 0.0f, 0.0f };
+                    float cos = (float)Math.Cos(angle);
+                    float sin = (float)Math.Sin(angle);
+                    hueMatrixElements[0] = new float[] { cos, 0.0f, sin, 0.0f, 0.0f };
+                    hueMatrixElements[1] = new float[] { sin, cos, 0.0f, 0.0f, 0.0f };
+                    hueMatrixElements[2] = new float[] { 0.0f, sin, cos, 0.0f, 0.0f };
                     hueMatrixElements[3] = new float[] { 0.0f, 0.0f, 0.0f, 1.0f, 0.0f };
                     hueMatrixElements[4] = new float[] { 0.0f, 0.0f, 0.0f, 0.0f, 1.0f };
                 }
                 else if (hue <= 0.6666667f)
                 {
                     double angle = (hue - 0.33333334f) / 0.33333334f * (Math.PI / 2);
-                    float a2 = (float)Math.Cos(angle);
-                    float b2 = (float)Math.Sin(angle);
-                    hueMatrixElements[0] = new float[] { 0.0f, b2, a2, 0.0f, 0.0f };
-                    hueMatrixElements[1] = new float[] { a2, 0.0f, b2, 0.0f, 0.0f };
-                    hueMatrixElements[2] = new float[] { b2, a2, 0.0f, 0.0f, 0.0f };
+                    float cos = (float)Math.Cos(angle);
+                    float sin = (float)Math.Sin(angle);
+                    hueMatrixElements[0] = new float[] { 0.0f, sin, cos, 0.0f, 0.0f };
+                    hueMatrixElements[1] = new float[] { cos, 0.0f, sin, 0.0f, 0.0f };
+                    hueMatrixElements[2] = new float[] { sin, cos, 0.0f, 0.0f, 0.0f };
                     hueMatrixElements[3] = new float[] { 0.0f, 0.0f, 0.0f, 1.0f, 0.0f };
                     hueMatrixElements[4] = new float[] { 0.0f, 0.0f, 0.0f, 0.0f, 1.0f };
                 }
                 else
                 {
                     double angle = (hue - 0.6666667f) / 0.33333334f * (Math.PI / 2);
-                    float a2 = (float)Math.Cos(angle);
-                    float b2 = (float)Math.Sin(angle);
-                    hueMatrixElements[0] = new float[] { b2, a2, 0.0f, 0.0f, 0.0f };
-                    hueMatrixElements[1] = new float[] { 0.0f, b2, a2, 0.0f, 0.0f };
-                    hueMatrixElements[2] = new float[] { a2, 0.0f, b2, 0.0f, 0.0f };
+                    float cos = (float)Math.Cos(angle);
+                    float sin = (float)Math.Sin(angle);
+                    hueMatrixElements[0] = new float[] { sin, cos, 0.0f, 0.0f, 0.0f };
+                    hueMatrixElements[1] = new float[] { 0.0f, sin, cos, 0.0f, 0.0f };
+                    hueMatrixElements[2] = new float[] { cos, 0.0f, sin, 0.0f, 0.0f };
                     hueMatrixElements[3] = new float[] { 0.0f, 0.0f, 0.0f, 1.0f, 0.0f };
                     hueMatrixElements[4] = new float[] { 0.0f, 0.0f, 0.0f, 0.0f, 1.0f };
                 }
